@@ -42,9 +42,8 @@ mkdir -p "$t/pkg/.venv/Scripts"
 touch "$t/pkg/.venv/Scripts/pythonw.exe"
 check "own folder first, bundled python first" "$(run "$t/pkg")" "$(started "$t/pkg")"
 
-rm -rf "$t/pkg/python" "$t/pkg/.venv"
-mkdir -p "$t/pkg/.venv/Scripts"
-cp stubs/python/pythonw.exe "$t/pkg/.venv/Scripts/"
+mv "$t/pkg/python/pythonw.exe" "$t/pkg/.venv/Scripts/"
+rm -r "$t/pkg/python"
 check "no python/: .venv python" "$(run "$t/pkg")" "$(started "$t/pkg")"
 
 mkdir "$t/alone"
