@@ -45,11 +45,11 @@ static class Program
     // 优先用包内自带的 python，其次用本地构建的 .venv。
     static string FindPython(string dir)
     {
-        string v = Path.Combine(dir, "python", "pythonw.exe");
-        if (File.Exists(v)) return v;
+        string bundled = Path.Combine(dir, "python", "pythonw.exe");
+        if (File.Exists(bundled)) return bundled;
         // 本地直接构建的 .venv
-        string p = Path.Combine(dir, ".venv", "Scripts", "pythonw.exe");
-        if (File.Exists(p)) return p;
+        string venv = Path.Combine(dir, ".venv", "Scripts", "pythonw.exe");
+        if (File.Exists(venv)) return venv;
         return null;
     }
 
